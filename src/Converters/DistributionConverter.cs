@@ -1,0 +1,50 @@
+using HivModellingTool.Models;
+using System;
+using System.Globalization;
+using System.Windows.Data;
+using static HivModellingTool.Models.HivModel;
+
+namespace HivModellingTool.Converters
+{
+    /// <summary>
+    /// The ConverterParameter holds the integer value of a DistributionType as a string, one per
+    /// radio button.
+    /// </summary>
+    [ValueConversion(typeof(DistributionType), typeof(bool))]
+    public class DistributionConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is DistributionType)
+            {
+                int intValue = 0;
+                if (parameter is string)
+                {
+                    // A missing or unparsable parameter leaves intValue at 0, so the button
+                    // matches the enum member whose value is 0.
+                    int.TryParse(parameter as string, out intValue);
+                }
+                return intValue == (int)((DistributionType)value);
+            }
+            return false;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (value is bool)
+            {
+                bool boolValue = (bool)value;
+                int intValue = 0;
+                if (parameter is string)
+                {
+                    int.TryParse(parameter as string, out intValue);
+                }
+                // The result is the enum member for the parameter's number. The bool itself does
+                // not affect the result.
+                return (DistributionType)intValue;
+            }
+            // Any value that is not a bool maps back to ERROR.
+            return DistributionType.ERROR;
+        }
+    }
+}
