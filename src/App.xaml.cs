@@ -30,17 +30,17 @@ namespace HivModellingTool
 
             //Excel Check
             var excelFeatureEnabled = true;
-            Properties.Settings.Default.ExcelFeatureEnabled = excelFeatureEnabled;
+            HivModellingTool.Properties.Settings.Default.ExcelFeatureEnabled = excelFeatureEnabled;
             if (!excelFeatureEnabled)
             {
-                Properties.Settings.Default.ExportExcelTemplate = false;
+                HivModellingTool.Properties.Settings.Default.ExportExcelTemplate = false;
             }
 
             // An empty setting means "not chosen yet"; it is filled from the current culture,
             // which InitializeCultures has already set, so the values come from that culture
             // rather than the machine's.
-            if (Properties.Settings.Default.DecimalSeparator == "") Properties.Settings.Default.DecimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-            if (Properties.Settings.Default.ListSeparator == "") Properties.Settings.Default.ListSeparator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
+            if (HivModellingTool.Properties.Settings.Default.DecimalSeparator == "") HivModellingTool.Properties.Settings.Default.DecimalSeparator = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
+            if (HivModellingTool.Properties.Settings.Default.ListSeparator == "") HivModellingTool.Properties.Settings.Default.ListSeparator = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
 
             base.OnStartup(e);
         }
@@ -67,7 +67,7 @@ namespace HivModellingTool
         protected override void OnExit(System.Windows.ExitEventArgs e)
         {
             // Save app settings
-            Properties.Settings.Default.Save();
+            HivModellingTool.Properties.Settings.Default.Save();
 
             base.OnExit(e);
         }

@@ -40,7 +40,9 @@ namespace HivModellingTool.Commands
                 MainViewModel mvm = MainViewModel.Instance;
                 HivSubModel currentHivSubModel = mvm.CurrentHivModel.CurrentHivSubModel;
 
+                // A fresh plot is built each time, so the chart shows only the newest overlay.
                 HivPlotModel plotModel = PlotCreator.GetTotNumHIVInfPlotModel(PlotCreator.PlotType.TotNumHIVInf, currentHivSubModel);
+                currentHivSubModel.TotNumHIVInfPlotModel = PlotCreator.AddOverlayToTotNumHIVInfPlotModel(ref plotModel, ovelayHivSubModel);
             }
         }
     }

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using HivModellingTool.ViewModels;
 using HivModellingTool.Models;
-using HivModellingTool.Controls.MiscWindowsAndDialogs;
 using FirstFloor.ModernUI.Windows.Controls;
 
 

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using HivModellingTool.Controls.MiscWindowsAndDialogs;
 using System.Windows.Input;
 
 namespace HivModellingTool.Controls

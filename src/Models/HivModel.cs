@@ -1108,7 +1108,7 @@ namespace HivModellingTool.Models
                     // rate also changes within the interval. The same rule applies to the single
                     // column of a non-jump interval below.
                     for (int jj = 0; jj < 4; jj++)
-                        delta[jj, strtmp] = (!intvl.ChangingInInterval) ? 0 : (!intvl.DifferentByCD4) ? m : ++m;
+                        delta[jj, strtmp] = (!intvl.ChangingInInterval) ? (ushort)0 : (!intvl.DifferentByCD4) ? m : ++m;
                     tc.Add(new LhsVarWrapper(++strtmp, false, intvl.StartYear));
                 }
                 else
@@ -1116,7 +1116,7 @@ namespace HivModellingTool.Models
                     if (intvl.ChangingInInterval && !intvl.DifferentByCD4)
                         m += 1;
                     for (int jj = 0; jj < 4; jj++)
-                        delta[jj, strtmp] = (!intvl.ChangingInInterval) ? 0 : (!intvl.DifferentByCD4) ? m : ++m;
+                        delta[jj, strtmp] = (!intvl.ChangingInInterval) ? (ushort)0 : (!intvl.DifferentByCD4) ? m : ++m;
                     tc.Add(new LhsVarWrapper(++strtmp, false, intvl.StartYear));
                 }
             }

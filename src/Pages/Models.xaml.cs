@@ -104,7 +104,9 @@ namespace HivModellingTool.Pages {
         private void DeleteRiskGroup_Click(object sender, RoutedEventArgs e)
         {
             var viewModel = MainViewModel.Instance;
-            viewModel.Commands["DeleteRiskGroupCommand"].Execute(viewModel);
+            // The command refuses the last risk group and the groups created by default.
+            if (viewModel.Commands["DeleteRiskGroupCommand"].CanExecute(viewModel))
+                viewModel.Commands["DeleteRiskGroupCommand"].Execute(viewModel);
         }
     }
 }

@@ -610,6 +610,30 @@ namespace HivModellingTool.Utils
         }
 
         /// <summary>
+        /// Add the overlay plot to the given total number of HIV infections HivPlotModel
+        /// </summary>
+        /// <param name="plotModel">The total number of HIV infections HivPlotModel that will have the overlay plot added to it</param>
+        /// <param name="hivSubModel">The overlay HivSubModel</param>
+        /// <returns>The total number of HIV infections HivPlotModel with the overlay plot added</returns>
+        public static HivPlotModel AddOverlayToTotNumHIVInfPlotModel(ref HivPlotModel plotModel, HivSubModel hivSubModel)
+        {
+            var minYear = GetMinYear(hivSubModel);
+
+            // get plot data
+            var modelPoints = GetDataPoints(hivSubModel.IncidenceOutputTable, "N_Und", minYear, 10000);
+            var modelMinPoints = GetDataPoints(hivSubModel.ConfIntervalsTable, "N_Und_LB", minYear, 10000);
+            var modelMaxPoints = GetDataPoints(hivSubModel.ConfIntervalsTable, "N_Und_UB", minYear, 10000);
+
+            AddAreaSeries(ref plotModel, "Overlay Min-max", modelMinPoints, modelMaxPoints, _overlayConfIntervalColor);
+            AddLineSeries(ref plotModel, "Overlay Undiagnosed", modelPoints, _overlayModelColor, LineStyle.Dash, 2);
+
+            plotModel.LegendTitleColor = _color4;
+            plotModel.LegendTitle = string.Format("Overlay:\n {0}\n  {1}\n", hivSubModel.Parent.Name, hivSubModel.Name);
+            plotModel.OverlayCount += 1;
+            return plotModel;
+        }
+
+        /// <summary>
         /// Get the undiagnosed from HIV sufferes proportion plot
         /// </summary>
         /// <param name="plotType">The HIV plot type. Example: PlotType.CD4Counts1</param>
