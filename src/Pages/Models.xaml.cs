@@ -73,12 +73,13 @@ namespace HivModellingTool.Pages {
             }
             else if (e.NewValue is HivSubModel)
             {
-                // Selecting a sub-model also makes its parent the current model before setting the
-                // sub-model on it, so the parent is current when the sub-model is assigned.
+                // Selecting a sub-model also makes its parent the current model. The sub-model is
+                // set on the parent first, so the view model follows the run progress of this
+                // sub-model when the parent becomes current.
                 var newValue = (HivSubModel)e.NewValue;
 
+                newValue.Parent.CurrentHivSubModel = newValue;
                 viewModel.CurrentHivModel = newValue.Parent;
-                viewModel.CurrentHivModel.CurrentHivSubModel = newValue;
             }
         }
 
