@@ -155,7 +155,7 @@ namespace HivModellingTool.Properties
             }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute(@"ChartsTemplate.xlsx")]
         public System.String ExcelTemplateName
@@ -163,10 +163,6 @@ namespace HivModellingTool.Properties
             get
             {
                 return ((System.String)(this["ExcelTemplateName"]));
-            }
-            set
-            {
-                this["ExcelTemplateName"] = value;
             }
         }
 
@@ -260,7 +256,7 @@ namespace HivModellingTool.Properties
             }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute(@"\Help\Manual")]
         public System.String HelpFilePath
@@ -269,13 +265,9 @@ namespace HivModellingTool.Properties
             {
                 return ((System.String)(this["HelpFilePath"]));
             }
-            set
-            {
-                this["HelpFilePath"] = value;
-            }
         }
 
-        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute(@"1")]
         public System.Int32 HelpTocStartId
@@ -283,10 +275,6 @@ namespace HivModellingTool.Properties
             get
             {
                 return ((System.Int32)(this["HelpTocStartId"]));
-            }
-            set
-            {
-                this["HelpTocStartId"] = value;
             }
         }
 
