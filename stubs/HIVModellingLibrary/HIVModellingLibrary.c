@@ -102,8 +102,8 @@ static void report(int value, const char *text)
         progress(value, text);
 }
 
-/* Reads "year,count" rows into values[year - minYear]; returns 0 when the file is missing. */
-static int read_series(const char *name, double *values, int years)
+/* Reads "year,count" rows into values[year - firstYear]; returns 0 when the file is missing. */
+static int read_series(const char *name, double *values, int firstYear, int years)
 {
     char path[1200], line[4096];
     FILE *file;
@@ -116,8 +116,8 @@ static int read_series(const char *name, double *values, int years)
         while (fgets(line, sizeof(line), file) != NULL) {
             char *comma = strchr(line, ',');
             int year = (int)floor(strtod(line, NULL) + 0.5);
-            if (comma != NULL && year >= model.minYear && year - model.minYear < years)
-                values[year - model.minYear] = strtod(comma + 1, NULL);
+            if (comma != NULL && year >= firstYear && year - firstYear < years)
+                values[year - firstYear] = strtod(comma + 1, NULL);
         }
     }
     fclose(file);
@@ -273,7 +273,7 @@ static void run_incidence(void)
     if (n <= 0 || n > MAX_YEARS)
         return;
     for (int s = 0; s < NUM_SERIES; s++)
-        present[s] = read_series(SERIES_FILES[s], obs[s], n);
+        present[s] = read_series(SERIES_FILES[s], obs[s], model.minYear, n);
     mainFile = open_output("Result_main.csv");
     paramFile = open_output("Param_BS.csv");
     ciFile = open_output("Result_main_ConfIntervals.csv");
@@ -377,7 +377,7 @@ close:
 static void run_london(int type)
 {
     static double bands[10][MAX_YEARS];
-    int first = (int)model.fitLMMin, n = (int)model.fitLMMax - first + 1, saved = model.minYear;
+    int first = (int)model.fitLMMin, n = (int)model.fitLMMax - first + 1;
     char name[64], sep = model.listSeparator;
     FILE *file;
 
@@ -385,12 +385,10 @@ static void run_london(int type)
         return;
     snprintf(name, sizeof(name), "London method type %d started\n", type);
     report(0, name);
-    model.minYear = first;
     for (int k = 0; k < 10; k++) {
         snprintf(name, sizeof(name), "HIV_CD4_LM_%d_%d", type, k);
-        read_series(name, bands[k], n);
+        read_series(name, bands[k], first, n);
     }
-    model.minYear = saved;
     snprintf(name, sizeof(name), "Result_LM_%d.csv", type);
     file = open_output(name);
     if (file == NULL)

@@ -162,12 +162,11 @@ namespace FirstFloor.ModernUI.Windows.Controls
         {
             _list = new ListBox { DisplayMemberPath = "DisplayName", SelectedValuePath = "Source" };
             Links = new LinkCollection();
-            var list = _list;
-            list.SetBinding(Selector.SelectedValueProperty, new System.Windows.Data.Binding("SelectedSource") { Source = this, Mode = System.Windows.Data.BindingMode.TwoWay });
+            _list.SetBinding(Selector.SelectedValueProperty, new System.Windows.Data.Binding("SelectedSource") { Source = this, Mode = System.Windows.Data.BindingMode.TwoWay });
             var frame = new ModernFrame { Margin = new Thickness(8, 0, 0, 0) };
             frame.SetBinding(ModernFrame.SourceProperty, new System.Windows.Data.Binding("SelectedSource") { Source = this });
-            DockPanel.SetDock(list, Dock.Left);
-            Content = new DockPanel { Children = { list, frame } };
+            DockPanel.SetDock(_list, Dock.Left);
+            Content = new DockPanel { Children = { _list, frame } };
         }
 
         private readonly ListBox _list;
