@@ -14,7 +14,8 @@ namespace HivModellingTool.Commands
     {
         public bool CanExecute(object parameter)
         {
-            if (parameter is string)
+            // With no current model there is no chart to switch.
+            if (parameter is string && MainViewModel.Instance.CurrentHivModel != null)
             {
                 string plotType = (string)parameter;
                 MainViewModel mvm = MainViewModel.Instance;

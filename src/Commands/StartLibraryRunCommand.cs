@@ -154,33 +154,44 @@ namespace HivModellingTool.Commands
                     currentHivSubModel.RunLog += string.Format("End time: {0}\n", currentHivSubModel.RunEndTimeStr);
                     currentHivSubModel.RunLog += string.Format("Elapsed time: {0}\n", currentHivSubModel.RunElapsedTime.ToString("c"));
 
+                    Exception error = eventsArgs.Error;
+
                     // Results are handled only for runs that were not cancelled. The move comes
                     // before parsing because parsing is given the destination results path.
                     if (!RunCancelled)
                     {
-                        //move process files from the temp folder to the destination folder
-
-                        //move the outcomes and model output files too
-                        tempFilesMgr.MoveResultsFromTempToDestFolder(currentHivSubModel);
-
-                        //parse and create output tables
-                        currentHivSubModel.CreateOutputTablesAndCharts(currentModel.AbsoluteOutputResultsPath);
-
-                        // The spreadsheet template is copied only for incidence method runs.
-                        if (Settings.Default.ExportExcelTemplate && currentModel.IncidenceModelRun)
+                        try
                         {
-                            tempFilesMgr.CopyExcelTemplateToDestFolder(currentHivSubModel);
-                        }
+                            //move process files from the temp folder to the destination folder
 
-                        if (Settings.Default.ExportCharts)
+                            //move the outcomes and model output files too
+                            tempFilesMgr.MoveResultsFromTempToDestFolder(currentHivSubModel);
+
+                            //parse and create output tables
+                            currentHivSubModel.CreateOutputTablesAndCharts(currentModel.AbsoluteOutputResultsPath);
+
+                            // The spreadsheet template is copied only for incidence method runs.
+                            if (Settings.Default.ExportExcelTemplate && currentModel.IncidenceModelRun)
+                            {
+                                tempFilesMgr.CopyExcelTemplateToDestFolder(currentHivSubModel);
+                            }
+
+                            if (Settings.Default.ExportCharts)
+                            {
+                                int chartWidth = Settings.Default.ChartWidth;
+                                int chartHeight = Settings.Default.ChartHeight;
+                                PlotCreator.ExportFormat chartExportFormat = PlotCreator.ExportFormat.Png;
+                                PlotCreator.ExportAllPlotsToFile(currentHivSubModel, currentModel.AbsoluteOutputResultsPath, chartWidth, chartHeight, chartExportFormat);
+                            }
+
+                            uiThreadDispatcher.Invoke(new Action(() => { vm.SelectedModelView = new Uri("/Content/OutputGoodnessOfFit.xaml", UriKind.Relative); }));
+                        }
+                        catch (ExcelTemplLockedException ex)
                         {
-                            int chartWidth = Settings.Default.ChartWidth;
-                            int chartHeight = Settings.Default.ChartHeight;
-                            PlotCreator.ExportFormat chartExportFormat = PlotCreator.ExportFormat.Png;
-                            PlotCreator.ExportAllPlotsToFile(currentHivSubModel, currentModel.AbsoluteOutputResultsPath, chartWidth, chartHeight, chartExportFormat);
+                            // The export runs here, after DoWork, so its error never reaches
+                            // eventsArgs.Error; it is shown below once the run is tidied up.
+                            error = ex;
                         }
-
-                        uiThreadDispatcher.Invoke(new Action(() => { vm.SelectedModelView = new Uri("/Content/OutputGoodnessOfFit.xaml", UriKind.Relative); }));
                     }
 
                     // The temp folders are deleted whether or not the run was cancelled.
@@ -189,9 +200,9 @@ namespace HivModellingTool.Commands
                     vm.StopTimer();
 
                     // Only a locked spreadsheet template produces a message here.
-                    if (eventsArgs.Error != null)
+                    if (error != null)
                     {
-                        if (eventsArgs.Error is ExcelTemplLockedException)
+                        if (error is ExcelTemplLockedException)
                         {
                             //show a notification message
                             ModernDialog dialog = new ModernDialog

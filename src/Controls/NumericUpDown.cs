@@ -1,15 +1,10 @@
 namespace HivModellingTool.Controls
 {
     /// <summary>
-    /// Integer twin of FloatUpDown: the same up-down control, with Value read and written as a
-    /// whole number.
+    /// The up-down control the views use for whole-number values; it is FloatUpDown under the
+    /// name those views give it.
     /// </summary>
     public class NumericUpDown : FloatUpDown
     {
-        public new int Value
-        {
-            get { return (int)base.Value; }
-            set { base.Value = value; }
-        }
     }
 }

@@ -1,23 +1,20 @@
-using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Linq;
 using System.Reflection;
 
 namespace HivModellingTool.Utils
 {
     /// <summary>
     /// Turns a sequence of plain objects into the rows of a DataTable, one column per public
-    /// property or field of T, typed as the member (a nullable member gets its underlying type).
+    /// property of T, typed as the property.
     /// </summary>
     public class ObjectShredder<T>
     {
-        private readonly MemberInfo[] _members;
+        private readonly PropertyInfo[] _properties;
 
         public ObjectShredder()
         {
-            var type = typeof(T);
-            _members = type.GetProperties().Cast<MemberInfo>().Concat(type.GetFields()).ToArray();
+            _properties = typeof(T).GetProperties();
         }
 
         /// <summary>
@@ -31,12 +28,11 @@ namespace HivModellingTool.Utils
                 table = new DataTable(tableName);
             }
 
-            foreach (var member in _members)
+            foreach (var property in _properties)
             {
-                if (!table.Columns.Contains(member.Name))
+                if (!table.Columns.Contains(property.Name))
                 {
-                    var memberType = member is PropertyInfo ? ((PropertyInfo)member).PropertyType : ((FieldInfo)member).FieldType;
-                    table.Columns.Add(member.Name, Nullable.GetUnderlyingType(memberType) ?? memberType);
+                    table.Columns.Add(property.Name, property.PropertyType);
                 }
             }
 
@@ -44,10 +40,9 @@ namespace HivModellingTool.Utils
             foreach (var item in source)
             {
                 var values = new object[table.Columns.Count];
-                foreach (var member in _members)
+                foreach (var property in _properties)
                 {
-                    var value = member is PropertyInfo ? ((PropertyInfo)member).GetValue(item, null) : ((FieldInfo)member).GetValue(item);
-                    values[table.Columns[member.Name].Ordinal] = value ?? DBNull.Value;
+                    values[table.Columns[property.Name].Ordinal] = property.GetValue(item, null);
                 }
 
                 if (options.HasValue)

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Controls;
 using System.ComponentModel;
 using System.Data;
+using FirstFloor.ModernUI;
 
 namespace HivModellingTool.Utils
 {

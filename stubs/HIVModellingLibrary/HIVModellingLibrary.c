@@ -1,7 +1,7 @@
 /*
  * Stand-in for HIVModellingLibrary.dll, the maker's native estimation engine, which cannot be had.
- * It is not the estimation method: it exports every entry point that Utils/LibraryManager.cs
- * imports and derives each output column from the input data with plain arithmetic, so that the
+ * It is not the estimation method: it exports the entry points that the program calls through
+ * Utils/LibraryManager.cs and derives each output column from the input data with plain arithmetic, so that the
  * tool can run a model, show progress and read results.
  *
  * Input (the input data path): the CSV files the tool writes for one risk group, a year column and
@@ -80,10 +80,6 @@ static struct {
     int tcLhs[MAX_INTERVALS], theta[MAX_INTERVALS], delta[4][MAX_INTERVALS];
     char version[256], inputPath[1024], outputPath[1024], country[64], decimalSeparator, listSeparator;
 } model;
-
-/* The main fit of the last run, kept for GetArray: one row per year, year then the columns. */
-static double *mainResult = NULL;
-static int mainRows = 0;
 
 static void copy_text(char *target, size_t size, const char *value)
 {
@@ -334,16 +330,6 @@ static void run_incidence(void)
         }
         fputc('\n', paramFile);
 
-        if (run == 0) {
-            free(mainResult);
-            mainRows = n;
-            mainResult = malloc(sizeof(double) * n * (NUM_COLUMNS + 1));
-            for (int i = 0; i < n && mainResult != NULL; i++) {
-                mainResult[i * (NUM_COLUMNS + 1)] = model.minYear + i;
-                for (int c = 0; c < NUM_COLUMNS; c++)
-                    mainResult[i * (NUM_COLUMNS + 1) + c + 1] = out[c][i];
-            }
-        }
         done = run;
     }
 
@@ -458,22 +444,6 @@ EXPORT void ProcessModelRun(void)
 }
 
 EXPORT void FinalizeModelRun(void)
-{
-}
-
-EXPORT void GetArraySize(int *rowCount, int *colCount)
-{
-    *rowCount = mainRows;
-    *colCount = NUM_COLUMNS + 1;
-}
-
-EXPORT void GetArray(double *result, int rowCount, int colCount)
-{
-    if (mainResult != NULL && rowCount <= mainRows && colCount == NUM_COLUMNS + 1)
-        memcpy(result, mainResult, sizeof(double) * rowCount * colCount);
-}
-
-EXPORT void TestJoin(void)
 {
 }
 

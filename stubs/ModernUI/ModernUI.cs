@@ -38,7 +38,7 @@ namespace FirstFloor.ModernUI.Presentation
         }
 
         public string DisplayName { get; set; }
-        public LinkCollection Links { get; set; }
+        public LinkCollection Links { get; }
     }
 
     public class LinkGroupCollection : ObservableCollection<LinkGroup>
@@ -72,7 +72,6 @@ namespace FirstFloor.ModernUI.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        public Uri Source { get; set; }
         public object Content { get; set; }
     }
 }
@@ -81,23 +80,22 @@ namespace FirstFloor.ModernUI.Windows.Controls
 {
     public class SourceEventArgs : EventArgs
     {
-        public SourceEventArgs(Uri source)
-        {
-            Source = source;
-        }
-
-        public Uri Source { get; private set; }
     }
 
     /// <summary>
-    /// Shows the page at Source. Every navigation loads a fresh instance of the page.
+    /// Shows the page at Source. A page once loaded is kept and shown again when Source returns
+    /// to it; with KeepsPages false every navigation loads a fresh instance of the page.
     /// </summary>
     public class ModernFrame : ContentControl
     {
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(Uri), typeof(ModernFrame),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSourceChanged));
 
+        private readonly Dictionary<Uri, object> _pages = new Dictionary<Uri, object>();
+
         public event EventHandler<NavigationEventArgs> Navigated;
+
+        public bool KeepsPages { get; set; } = true;
 
         public Uri Source
         {
@@ -109,8 +107,17 @@ namespace FirstFloor.ModernUI.Windows.Controls
         {
             var frame = (ModernFrame)d;
             var source = e.NewValue as Uri;
-            frame.Content = source == null ? null : Application.LoadComponent(source);
-            frame.Navigated?.Invoke(frame, new NavigationEventArgs { Source = source, Content = frame.Content });
+            object page = null;
+            if (source != null && !(frame.KeepsPages && frame._pages.TryGetValue(source, out page)))
+            {
+                page = Application.LoadComponent(source);
+                if (frame.KeepsPages)
+                {
+                    frame._pages[source] = page;
+                }
+            }
+            frame.Content = page;
+            frame.Navigated?.Invoke(frame, new NavigationEventArgs { Content = frame.Content });
         }
     }
 
@@ -160,8 +167,7 @@ namespace FirstFloor.ModernUI.Windows.Controls
 
         public ModernTab()
         {
-            _list = new ListBox { DisplayMemberPath = "DisplayName", SelectedValuePath = "Source" };
-            Links = new LinkCollection();
+            _list = new ListBox { DisplayMemberPath = "DisplayName", SelectedValuePath = "Source", ItemsSource = new LinkCollection() };
             _list.SetBinding(Selector.SelectedValueProperty, new System.Windows.Data.Binding("SelectedSource") { Source = this, Mode = System.Windows.Data.BindingMode.TwoWay });
             var frame = new ModernFrame { Margin = new Thickness(8, 0, 0, 0) };
             frame.SetBinding(ModernFrame.SourceProperty, new System.Windows.Data.Binding("SelectedSource") { Source = this });
@@ -174,7 +180,6 @@ namespace FirstFloor.ModernUI.Windows.Controls
         public LinkCollection Links
         {
             get { return (LinkCollection)_list.ItemsSource; }
-            set { _list.ItemsSource = value; }
         }
 
         public Uri SelectedSource
@@ -186,7 +191,7 @@ namespace FirstFloor.ModernUI.Windows.Controls
         private static void OnSelectedSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var tab = (ModernTab)d;
-            tab.SelectedSourceChanged?.Invoke(tab, new SourceEventArgs(e.NewValue as Uri));
+            tab.SelectedSourceChanged?.Invoke(tab, new SourceEventArgs());
         }
     }
 

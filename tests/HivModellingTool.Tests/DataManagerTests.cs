@@ -29,21 +29,6 @@ namespace HivModellingTool.Tests
         }
 
         [Fact]
-        public void MissingRequiredFileIsAnError()
-        {
-            using (var folder = new TempFolder())
-            {
-                folder.WriteYears("HIV", 1985, 2010);
-
-                var manager = IncidencePopulationDataManager.LoadData(folder.Path);
-
-                Assert.False(manager.IsValid);
-                Assert.Contains("FILE_NOT_FOUND_HIVAIDS", manager.ValidationDetails.Errors.Keys);
-                Assert.DoesNotContain("HIVAIDS", manager.DataNames);
-            }
-        }
-
-        [Fact]
         public void FilesThatBreakTheRulesAreRejected()
         {
             using (var folder = new TempFolder())

@@ -25,9 +25,9 @@ namespace HivModellingTool.Tests
         }
 
         /// <summary>Writes "Year,A,B" followed by one row a year, each category counting 10 and 20.</summary>
-        public void WriteYears(string name, int firstYear, int lastYear, string header = "Year,A,B")
+        public void WriteYears(string name, int firstYear, int lastYear)
         {
-            var lines = new System.Collections.Generic.List<string> { header };
+            var lines = new System.Collections.Generic.List<string> { "Year,A,B" };
             for (int year = firstYear; year <= lastYear; year++)
             {
                 lines.Add(year + ",10,20");
