@@ -108,7 +108,8 @@ namespace FirstFloor.ModernUI.Windows.Controls
             var frame = (ModernFrame)d;
             var source = e.NewValue as Uri;
             object page = null;
-            if (source != null && !(frame.KeepsPages && frame._pages.TryGetValue(source, out page)))
+            // Nothing is stored while KeepsPages is false, so the lookup then always misses.
+            if (source != null && !frame._pages.TryGetValue(source, out page))
             {
                 page = Application.LoadComponent(source);
                 if (frame.KeepsPages)
