@@ -35,7 +35,8 @@ namespace HivModellingTool.Commands
                 var mainViewModel = parameter as MainViewModel;
                 var hivModel = mainViewModel.CurrentHivModel;
 
-                
+                if (hivModel == null)
+                    return;
 
                 var riskGroup = hivModel.CurrentHivSubModel.RiskGroup;
 

@@ -25,6 +25,14 @@ namespace HivModellingTool.Commands
             // The parameter is a 1-based section number offset from the first TOC id. With a start
             // id of 100, parameter 3 gives anchor _Toc102.
             _helpId = Settings.Default.HelpTocStartId + Convert.ToInt32(parameter) - 1;
+            // Setting the source of the help page already shown neither navigates nor changes its
+            // visibility, so that page is moved to the section here.
+            var shownHelpPage = _mainFrame.Content as HelpPage;
+            if (shownHelpPage != null && shownHelpPage.IsVisible)
+            {
+                shownHelpPage.helpNavigator.Navigate(new Uri(shownHelpPage.ExecutablePath + Settings.Default.HelpFilePath + ".html#_Toc" + $"{_helpId}"));
+                return;
+            }
             // Navigation completes asynchronously, so the handler is attached before setting
             // Source.
             _mainFrame.Navigated += mainFrame_Navigated;

@@ -21,8 +21,8 @@ namespace HivModellingTool.Commands
         private BackgroundWorker _worker;
 
         /// <summary>
-        /// Disabled while a run is in progress. Otherwise enabled only when at least one open model
-        /// has a run method flag set, so an empty model list gives false.
+        /// Disabled while a run is in progress. Otherwise enabled only when the current model, the
+        /// one that Execute runs, has a run method flag set, so an empty model list gives false.
         /// </summary>
         public bool CanExecute(object parameter)
         {
@@ -40,7 +40,7 @@ namespace HivModellingTool.Commands
 
                 //check if files is open (1st run will be false as files list will be zero)
                 foreach (HivModel hivModel in model.HivModels)
-                    if (hivModel.IncidenceModelRun || hivModel.LondonModelRun)
+                    if (hivModel == model.CurrentHivModel && (hivModel.IncidenceModelRun || hivModel.LondonModelRun))
                     {
                         canRun = true;
                         break;
@@ -156,9 +156,10 @@ namespace HivModellingTool.Commands
 
                     Exception error = eventsArgs.Error;
 
-                    // Results are handled only for runs that were not cancelled. The move comes
-                    // before parsing because parsing is given the destination results path.
-                    if (!RunCancelled)
+                    // Results are handled only for runs that were neither cancelled nor failed. The
+                    // move comes before parsing because parsing is given the destination results
+                    // path.
+                    if (!RunCancelled && error == null)
                     {
                         try
                         {
@@ -199,7 +200,7 @@ namespace HivModellingTool.Commands
 
                     vm.StopTimer();
 
-                    // Only a locked spreadsheet template produces a message here.
+                    // A locked spreadsheet template and a failed run each produce a message here.
                     if (error != null)
                     {
                         if (error is ExcelTemplLockedException)
@@ -210,6 +211,12 @@ namespace HivModellingTool.Commands
                                 Title = "Data export information",
                                 Content = "Excel template file for charts cannot be updated with\nthis run data because it is locked by another application."
                             };
+                            dialog.Buttons = new Button[] { dialog.OkButton };
+                            dialog.ShowDialog();
+                        }
+                        else
+                        {
+                            ModernDialog dialog = new ModernDialog { Title = "Run error", Content = "The model run failed:\n" + error.Message };
                             dialog.Buttons = new Button[] { dialog.OkButton };
                             dialog.ShowDialog();
                         }

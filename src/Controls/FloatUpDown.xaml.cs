@@ -98,8 +98,8 @@ namespace HivModellingTool.Controls
         }
 
         /// <summary>
-        /// The bound is checked before the step is added, so Value can pass Maximum by up to one
-        /// step. With Value 99.5, Step 1 and Maximum 100, the result is 100.5.
+        /// The bound is checked before the step is added, and the sum is capped at Maximum. With
+        /// Value 99.5, Step 1 and Maximum 100, the result is 100.
         /// </summary>
         public void Increment()
         {
@@ -108,7 +108,7 @@ namespace HivModellingTool.Controls
             {
                 if (Value < Maximum)
                 {
-                    Value += Step;
+                    Value = Math.Min(Value + Step, Maximum);
                 }
 
             }
@@ -120,8 +120,8 @@ namespace HivModellingTool.Controls
         }
 
         /// <summary>
-        /// The bound is checked before the step is subtracted. With Value 0.5, Step 1 and Minimum
-        /// 0, the result is -0.5.
+        /// The bound is checked before the step is subtracted, and the difference is kept at or
+        /// above Minimum. With Value 0.5, Step 1 and Minimum 0, the result is 0.
         /// </summary>
         public void Decrement()
         {
@@ -129,7 +129,7 @@ namespace HivModellingTool.Controls
             {
                 if (Value > Minimum)
                 {
-                    Value -= Step;
+                    Value = Math.Max(Value - Step, Minimum);
                 }
             }
             catch (ArgumentException ae)

@@ -67,8 +67,10 @@ namespace HivModellingTool.Controls
 
         private void FormatAutoToolTipContent()
         {
-            // Strips every comma from the displayed text, so "1,234" shows as "1234".
-            this.AutoToolTip.Content = this.AutoToolTip.Content.ToString().Replace(",", "");
+            // Strips every comma from the displayed text, so "1,234" shows as "1234". Without an
+            // auto tooltip placement the slider makes no tooltip, so there is nothing to format.
+            if (this.AutoToolTip != null)
+                this.AutoToolTip.Content = this.AutoToolTip.Content.ToString().Replace(",", "");
         }
 
         protected override void OnThumbDragStarted(DragStartedEventArgs e)

@@ -40,9 +40,9 @@ namespace HivModellingTool.Converters
                 {
                     int.TryParse(parameter as string, out intValue);
                 }
-                // The result is the enum member for the parameter's number. The bool itself does
-                // not affect the result.
-                return (IncidenceCurveType)intValue;
+                // A checked button gives the enum member for the parameter's number; the button
+                // being unchecked leaves the source as the newly checked button set it.
+                return boolValue ? (IncidenceCurveType)intValue : Binding.DoNothing;
             }
             // Any value that is not a bool maps back to ERROR.
             return IncidenceCurveType.ERROR;

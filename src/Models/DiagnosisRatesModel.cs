@@ -125,10 +125,10 @@ namespace HivModellingTool.Models
 
                     for (int i = 0; i < count; i++)
                     {
-                        // Start years are clamped to MaxYear and each end is set to the next
-                        // start. This closes any gaps or overlaps left by adding, deleting or
+                        // Start years are clamped to MinYear and MaxYear and each end is set to the
+                        // next start. This closes any gaps or overlaps left by adding, deleting or
                         // editing intervals.
-                        _intervalModels[i].StartYear = Math.Min(_intervalModels[i].StartYear, _maxYear);
+                        _intervalModels[i].StartYear = Math.Min(Math.Max(_intervalModels[i].StartYear, _minYear), _maxYear);
                         if (i != count - 1)
                             _intervalModels[i].EndYear = Math.Min(_intervalModels[i + 1].StartYear, _maxYear);
                     }
@@ -214,7 +214,17 @@ namespace HivModellingTool.Models
         }
 
         // properties
-        public ObservableCollectionEx<DiagnosisRatesIntervalModel> Intervals { get { return _intervalModels; } set { SetProperty(ref _intervalModels, value); } }
+        public ObservableCollectionEx<DiagnosisRatesIntervalModel> Intervals
+        {
+            get { return _intervalModels; }
+            set
+            {
+                // The repair follows the collection that is held.
+                _intervalModels.CollectionChanged -= Intervals_CollectionChanged;
+                SetProperty(ref _intervalModels, value);
+                _intervalModels.CollectionChanged += Intervals_CollectionChanged;
+            }
+        }
         /// <summary>
         /// Changing MinYear re-runs the contiguity repair. Changing MaxYear does not.
         /// </summary>

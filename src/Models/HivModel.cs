@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows;
@@ -419,7 +420,7 @@ namespace HivModellingTool.Models
 
                 child = incidenceModelRootElem.Element("RDisp");
                 if (child != null)
-                    newHivModel._incidenceModelRDisp = Convert.ToDouble(child.Value);
+                    newHivModel._incidenceModelRDisp = Convert.ToDouble(child.Value, CultureInfo.InvariantCulture);
 
                 // The Bootstrap element is used without a null check, so an IncidenceModel element
                 // without it throws. IterCount goes through the property so that BSRun is derived.
@@ -434,7 +435,7 @@ namespace HivModellingTool.Models
 
                 child = incidenceModelRootElem.Element("Delta4Fac");
                 if (child != null)
-                    newHivModel._incidenceModelDelta4Fac = Convert.ToDouble(child.Value);
+                    newHivModel._incidenceModelDelta4Fac = Convert.ToDouble(child.Value, CultureInfo.InvariantCulture);
 
                 child = incidenceModelRootElem.Element("MaxIncCorr");
                 if (child != null)
@@ -450,7 +451,7 @@ namespace HivModellingTool.Models
             }
 
             //LHS
-            XElement lhsRootElem = incidenceModelRootElem.Element("LHS");
+            XElement lhsRootElem = incidenceModelRootElem?.Element("LHS");
             if (lhsRootElem != null)
             {
                 XElement child;
@@ -496,7 +497,7 @@ namespace HivModellingTool.Models
 
                 child = londonModelRootElem.Element("RateW");
                 if (child != null)
-                    newHivModel._londonModelRateW = Convert.ToDouble(child.Value);
+                    newHivModel._londonModelRateW = Convert.ToDouble(child.Value, CultureInfo.InvariantCulture);
             }
             //Call to this function to initialize the rest of the class fields
             newHivModel.UpdateParameters();
@@ -915,7 +916,16 @@ namespace HivModellingTool.Models
         public DiagnosisRatesModel IncidenceModelDiagnosisRates
         {
             get { return _incidenceModelDiagnosisRates; }
-            set { SetPropertyLocal(ref _incidenceModelDiagnosisRates, value); }
+            set
+            {
+                // A new instance needs its own change handler, and the interval parameters are
+                // rebuilt from its intervals.
+                if (SetPropertyLocal(ref _incidenceModelDiagnosisRates, value))
+                {
+                    _incidenceModelDiagnosisRates.Intervals.CollectionChanged += Intervals_CollectionChanged;
+                    UpdateIntervalParameters();
+                }
+            }
         }
         public double IncidenceModelDelta4Fac
         {

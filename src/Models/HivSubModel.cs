@@ -261,9 +261,9 @@ namespace HivModellingTool.Models
                 }
 
                 // Totals are computed before the "Total" row is added, so that row is not counted
-                // in its own sum.
-                double totalDeviance = Convert.ToDouble(goodnessOfFit.Compute("SUM(Deviance)", string.Empty));
-                double totalObservations = Convert.ToDouble(goodnessOfFit.Compute("SUM(Observations)", string.Empty));
+                // in its own sum. A sum over no rows is DBNull and gives 0.
+                double totalDeviance = Convert.ToDouble(goodnessOfFit.Compute("SUM(Deviance)", string.Empty) as double? ?? 0);
+                double totalObservations = Convert.ToDouble(goodnessOfFit.Compute("SUM(Observations)", string.Empty) as double? ?? 0);
                 goodnessOfFit.Rows.Add(
                     "Total",
                     totalDeviance,

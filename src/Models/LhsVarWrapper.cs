@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using HivModellingTool.Utils;
 using System.Xml.Linq;
@@ -167,20 +168,20 @@ namespace HivModellingTool.Models
                 {
                     // Read before RangeMin and RangeMax so the saved range is applied last;
                     // reading it after them would overwrite both ends with ValMain.
-                    obj.ValMain = Convert.ToDouble(valMainElement.Value);
+                    obj.ValMain = Convert.ToDouble(valMainElement.Value, CultureInfo.InvariantCulture);
                 }
                 XElement rangeMinElement = element.Element("RangeMin");
                 if (rangeMinElement != null)
                 {
                     // When RangeMin or RangeMax is absent, that end keeps the ValMain value, or
                     // zero if ValMain is absent as well.
-                    obj.RangeMin = Convert.ToDouble(rangeMinElement.Value);
+                    obj.RangeMin = Convert.ToDouble(rangeMinElement.Value, CultureInfo.InvariantCulture);
 
                 }
                 XElement rangeMaxElement = element.Element("RangeMax");
                 if (rangeMaxElement != null)
                 {
-                    obj.RangeMax = Convert.ToDouble(rangeMaxElement.Value);
+                    obj.RangeMax = Convert.ToDouble(rangeMaxElement.Value, CultureInfo.InvariantCulture);
                 }
                 return obj;
             }

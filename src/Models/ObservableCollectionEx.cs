@@ -33,8 +33,8 @@ namespace HivModellingTool.Models
 
         void ObservableCollectionEx_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            // Only Add and Remove adjust item subscriptions; Replace, Move and Reset leave the
-            // handlers as they are.
+            // Add, Remove and Replace adjust item subscriptions; Move leaves them as they are, and
+            // ClearItems drops them before a Reset.
             switch (e.Action)
             {
                 case NotifyCollectionChangedAction.Add:
@@ -45,7 +45,20 @@ namespace HivModellingTool.Models
                     foreach (T viewModel in e.OldItems)
                         viewModel.PropertyChanged -= new PropertyChangedEventHandler(EntityViewModelPropertyChanged);
                     break;
+                case NotifyCollectionChangedAction.Replace:
+                    foreach (T viewModel in e.OldItems)
+                        viewModel.PropertyChanged -= new PropertyChangedEventHandler(EntityViewModelPropertyChanged);
+                    foreach (T viewModel in e.NewItems)
+                        viewModel.PropertyChanged += new PropertyChangedEventHandler(EntityViewModelPropertyChanged);
+                    break;
             }
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (T viewModel in this.Items)
+                viewModel.PropertyChanged -= new PropertyChangedEventHandler(EntityViewModelPropertyChanged);
+            base.ClearItems();
         }
 
         #endregion

@@ -60,7 +60,7 @@ namespace HivModellingTool.Utils
                     // On an empty file ReadLine returns null and Split throws, which the general
                     // catch reports.
                     string[] headers = reader.ReadLine().Split(listSeparator);
-                    while (headers.Length == 0 && !reader.EndOfStream)
+                    while (headers.Length == 1 && string.IsNullOrWhiteSpace(headers[0]) && !reader.EndOfStream)
                         headers = reader.ReadLine().Split(listSeparator);
 
                     int versionIndex = -1;
@@ -97,6 +97,9 @@ namespace HivModellingTool.Utils
                         string[] rows = reader.ReadLine().Split(listSeparator);
 
                         DataRow dataRow = dataTable.NewRow();
+                        // Skipped Version and Timestamp fields have no column, so the table's
+                        // column index runs behind the field index after them.
+                        int columnIndex = 0;
                         // Fields beyond the header count are ignored. A shorter row throws at
                         // rows[i] and ends reading.
                         for (int i = 0; i < headers.Length; i++)
@@ -109,11 +112,12 @@ namespace HivModellingTool.Utils
                                 if (string.IsNullOrWhiteSpace(rowVal))
                                     rowVal = "0";
 
-                                var typeCode = Type.GetTypeCode(dataTable.Columns[i].DataType);
+                                var typeCode = Type.GetTypeCode(dataTable.Columns[columnIndex].DataType);
                                 if (typeCode == TypeCode.Double)
-                                    dataRow[i] = Convert.ToDouble(rowVal, nfi);
+                                    dataRow[columnIndex] = Convert.ToDouble(rowVal, nfi);
                                 else
-                                    dataRow[i] = rowVal;
+                                    dataRow[columnIndex] = rowVal;
+                                columnIndex++;
                             }
                         }
                         dataTable.Rows.Add(dataRow);
@@ -127,7 +131,7 @@ namespace HivModellingTool.Utils
                     errorHandler($"File {fileName} contains at least one row with a different number of items than the number of columns headers. File read incomplete.");
                 }
             }
-            catch (ArgumentException)
+            catch (Exception e) when (e is ArgumentException || e is FormatException)
             {
                 if (errorHandler != null)
                 {
@@ -276,6 +280,12 @@ namespace HivModellingTool.Utils
 
                 firstChar = false;
             }
+
+            // Column names may hold spaces, so a space counts only when no other candidate is
+            // found.
+            int spaceIndex = candiateSeparators.IndexOf(' ');
+            if (spaceIndex != -1 && candidateCounts.Where((count, i) => i != spaceIndex).Any(count => count > 0))
+                candidateCounts[spaceIndex] = 0;
 
             // Ties go to the earliest candidate. When no separator is found at all, every count is
             // 0 and the first candidate is returned.

@@ -137,11 +137,11 @@ namespace HivModellingTool.Utils
                     }
                     if (validationPassed)
                     {
-                        // Each row's first cell must convert to an integer year and its second to
-                        // a number; otherwise Convert throws instead of recording a validation
+                        // Each row's first cell must convert to an integer year and its others to
+                        // numbers; otherwise Convert throws instead of recording a validation
                         // entry.
                         var years = dataTable.AsEnumerable().Select(x => Convert.ToInt32(x[0])).ToList();
-                        var counts = dataTable.AsEnumerable().Select(x => Convert.ToSingle(x[1])).ToList();
+                        var counts = dataTable.AsEnumerable().SelectMany(x => x.ItemArray.Skip(1)).Select(v => Convert.ToSingle(v)).ToList();
                         if (years.Count == 0)
                         {
                             ValidationDetails.AddError("FILE_EMPTY_" + dataNameUpper, "Required file " + csvFileName + " contains no records.");
@@ -157,7 +157,7 @@ namespace HivModellingTool.Utils
                             // model starting in 1980.
                             if (minYear > maxYear)
                             {
-                                ValidationDetails.AddMessage("YEARS_OUTSIDE_RANGE_" + dataNameUpper, "File " + csvFileName + " has start year and/or end year outside of range [" + dynamicModelMinYear + ", " + dynamicModelMaxYear + "].");
+                                ValidationDetails.AddError("YEARS_OUTSIDE_RANGE_" + dataNameUpper, "File " + csvFileName + " has start year and/or end year outside of range [" + dynamicModelMinYear + ", " + dynamicModelMaxYear + "].");
                                 validationPassed = false;
                             }
                             else
@@ -178,8 +178,7 @@ namespace HivModellingTool.Utils
                                 {
                                     ValidationDetails.AddMessage("MISSING_YEARS_" + dataNameUpper, "File " + csvFileName + " does not provide data for " + missingYears.Count + " year(s).");
                                 }
-                                // Only column 1, the first risk category, is checked for negative
-                                // values; the other category columns are not.
+                                // Every risk category column is checked for negative values.
                                 var valuesNonNegativeAndComplete = counts.All(v => v >= 0);
                                 if (!valuesNonNegativeAndComplete)
                                 {
@@ -245,7 +244,7 @@ namespace HivModellingTool.Utils
                     if (validationPassed)
                     {
                         var years = dataTable.AsEnumerable().Select(x => Convert.ToInt32(x[0])).ToList();
-                        var counts = dataTable.AsEnumerable().Select(x => Convert.ToSingle(x[1])).ToList();
+                        var counts = dataTable.AsEnumerable().SelectMany(x => x.ItemArray.Skip(1)).Select(v => Convert.ToSingle(v)).ToList();
                         if (years.Count == 0)
                         {
                             ValidationDetails.AddMessage("FILE_EMPTY_" + dataNameUpper, "Optional file " + csvFileName + " contains no records.");
@@ -258,8 +257,8 @@ namespace HivModellingTool.Utils
                         {
 							minYear = Math.Max(minYear, years.Min());
 							maxYear = Math.Min(maxYear, years.Max());
-							// For optional files a range that does not overlap is recorded as an
-							// error, whereas for required files it is recorded as a message.
+							// A range that does not overlap is recorded as an error, as for required
+							// files.
 							if (minYear > maxYear)
 							{
 								ValidationDetails.AddError("YEARS_OUTSIDE_RANGE_" + dataNameUpper, "File " + csvFileName + " has start year and/or end year outside of range [" + dynamicModelMinYear + ", " + dynamicModelMaxYear + "].");

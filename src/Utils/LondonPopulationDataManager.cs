@@ -170,9 +170,9 @@ namespace HivModellingTool.Utils
                         // Year cells are doubles. Convert.ToInt32 rounds to the nearest integer
                         // with halves going to even, so 2010.5 becomes 2010.
                         var years = fileData.AsEnumerable().Select(x => Convert.ToInt32(x[0])).ToList();
-                        // Only the first risk-category column is gathered here, and only it is
-                        // tested for negative counts below.
-                        var values = fileData.AsEnumerable().Select(x => Convert.ToSingle(x[1])).ToList();
+                        // Every risk-category column is gathered here and tested for negative
+                        // counts below.
+                        var values = fileData.AsEnumerable().SelectMany(x => x.ItemArray.Skip(1)).Select(v => Convert.ToSingle(v)).ToList();
                         if (years.Count == 0)
                         {
                             // An empty _0 file is accepted and means every case is assumed to have
@@ -291,7 +291,7 @@ namespace HivModellingTool.Utils
                     if (checksPassed)
                     {
                         var years = fileData.AsEnumerable().Select(x => Convert.ToInt32(x[0])).ToList();
-                        var values = fileData.AsEnumerable().Select(x => Convert.ToSingle(x[1])).ToList();
+                        var values = fileData.AsEnumerable().SelectMany(x => x.ItemArray.Skip(1)).Select(v => Convert.ToSingle(v)).ToList();
                         if (years.Count == 0)
                         {
                             ValidationDetails.AddError("FILE_EMPTY_" + identifier, $"Required file {fileName} contains no records.");

@@ -99,9 +99,8 @@ namespace HivModellingTool.ViewModels
                     // time already spent. Example: 30 s after iteration 4 of 10 gives 10 s each,
                     // 100 s total, 70 s remaining.
                     TimeSpan estimatedTime = TimeSpan.FromTicks((time.Ticks / (RunCurrentIteration - 1)) * runIterationsCount) - time;
-                    // Minutes and Seconds are components, so hours drop out; 1:05:00 remaining
-                    // shows as 05:00.
-                    RemainingRunTime = string.Format("Estimated remaining time: {0:00}:{1:00}", estimatedTime.Minutes, estimatedTime.Seconds);
+                    // Shown as whole minutes and seconds, so 1:05:00 remaining shows as 65:00.
+                    RemainingRunTime = string.Format("Estimated remaining time: {0:00}:{1:00}", (int)estimatedTime.TotalMinutes, estimatedTime.Seconds);
                 }
 
                 OnPropertyChanged("RemainingRunTime");
@@ -175,15 +174,18 @@ namespace HivModellingTool.ViewModels
                 // reflects it; value must not be null.
                 _hivModelsView.MoveCurrentTo(value);
                 value.CurrentHivSubModel.IsSelected = true;
-                // A handler is added on every assignment; reselecting the same model subscribes
-                // again and the iteration update then runs once per subscription.
+                // Removed before it is added, so reselecting the same model does not subscribe
+                // again.
+                value.CurrentHivSubModel.PropertyChanged -= this.CurrentHivSubModel_PropertyChanged;
                 value.CurrentHivSubModel.PropertyChanged += this.CurrentHivSubModel_PropertyChanged;
             }
         }
 
         private void CurrentHivSubModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == "RunCurrentIteration")
+            // Sub-models that are no longer current, or whose model was closed, stay subscribed
+            // and are ignored here.
+            if (e.PropertyName == "RunCurrentIteration" && CurrentHivModel != null && sender == CurrentHivModel.CurrentHivSubModel)
             {
                 // Forwards the sub-model's progress so the derived messages above update.
                 RunCurrentIteration = (sender as HivSubModel).RunCurrentIteration;
@@ -221,8 +223,8 @@ namespace HivModellingTool.ViewModels
                 messageBox.YesButton.Focus();
                 messageBox.ShowDialog();
                 // The dialog has only Yes and No; a dialog closed another way leaves DialogResult
-                // null and this cast throws.
-                bool result = (bool)messageBox.DialogResult;
+                // null, which saves nothing, as No does.
+                bool result = messageBox.DialogResult == true;
 
                 if (result)
                 {

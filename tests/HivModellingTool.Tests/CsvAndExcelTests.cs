@@ -43,6 +43,36 @@ namespace HivModellingTool.Tests
         }
 
         [Fact]
+        public void SkippedVersionAndTimestampColumnsLeaveTheOthersInPlace()
+        {
+            using (var folder = new TempFolder())
+            {
+                string file = folder.Write("data.csv", "year,Version,N_HIV,Timestamp,N_AIDS", "1990,v1,2.5,t1,7");
+                var errors = new List<string>();
+
+                var table = CSVUtilities.LoadDataTableFromCSVFile(file, errors.Add);
+
+                Assert.Empty(errors);
+                Assert.Equal(2.5, table.Rows[0]["N_HIV"]);
+                Assert.Equal(7.0, table.Rows[0]["N_AIDS"]);
+            }
+        }
+
+        [Fact]
+        public void SpacesInColumnNamesDoNotMakeSpaceTheListSeparator()
+        {
+            using (var folder = new TempFolder())
+            {
+                string file = folder.Write("data.csv", "Year of diagnosis,Number of cases", "1990,5");
+
+                var table = CSVUtilities.LoadDataTableFromCSVFile(file);
+
+                Assert.Equal(new[] { "Year of diagnosis", "Number of cases" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+                Assert.Equal(5.0, table.Rows[0]["Number of cases"]);
+            }
+        }
+
+        [Fact]
         public void SavedResultsCarryTheUserSeparatorsVersionAndTimestamp()
         {
             using (var folder = new TempFolder())

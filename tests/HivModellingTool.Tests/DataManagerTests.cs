@@ -33,13 +33,14 @@ namespace HivModellingTool.Tests
         {
             using (var folder = new TempFolder())
             {
-                folder.WriteYears("HIV", 1985, 2010);
+                folder.Write("HIV.csv", "Year,A,B", "1900,1,2");
                 folder.Write("HIVAIDS.csv", "Year,A,C", "1990,1,2");
                 folder.Write("AIDS.csv", "Year,A,B", "1990,-1,2");
                 folder.Write("Dead.csv", "Year,A,B", "1990,1");
 
                 var errors = IncidencePopulationDataManager.LoadData(folder.Path).ValidationDetails.Errors;
 
+                Assert.Contains("YEARS_OUTSIDE_RANGE_HIV", errors.Keys);
                 Assert.Contains("DIFFERENT_RISK_CATEGORIES_HIVAIDS", errors.Keys);
                 Assert.Contains("NEGATIVE_COUNT_AIDS", errors.Keys);
                 Assert.Contains("FILE_FORMAT_DEAD", errors.Keys);
