@@ -141,7 +141,7 @@ namespace HivModellingTool.Models
             _incidenceModelMinFitCD4 = 1984;
             _incidenceModelMaxFitCD4 = 2013;
             _incidenceModelMinFitAIDS = 1980;
-            _incidenceModelMaxFitAIDS = 1995;
+            _incidenceModelMaxFitAIDS = MAX_AIDS;
             _incidenceModelMinFitHIVAIDS = 1996;
             _incidenceModelMaxFitHIVAIDS = 2012;
             _incidenceModelKnotsCount = 4;
@@ -150,7 +150,7 @@ namespace HivModellingTool.Models
             _incidenceModelRDisp = 1e+10;
             // The handler must be attached to every DiagnosisRatesModel this object uses. Each
             // replacement below attaches it again.
-            _incidenceModelDiagnosisRates = new DiagnosisRatesModel((int)_incidenceModelMinYear, (int)_incidenceModelMaxYear, 4, 0);
+            _incidenceModelDiagnosisRates = new DiagnosisRatesModel(_incidenceModelMinYear, _incidenceModelMaxYear, 4, 0);
             _incidenceModelDiagnosisRates.Intervals.CollectionChanged += Intervals_CollectionChanged;
             _consistencyRules = new ConsistencyRulesModel(this);
             _incidenceModelCountry = COUNTRY;
@@ -1090,10 +1090,10 @@ namespace HivModellingTool.Models
             ushort[,] delta = new ushort[CD4_COUNT_CATEGORIES, _incidenceModelNumTimeIntervals];
             ObservableCollection<LhsVarWrapper> tc = new ObservableCollection<LhsVarWrapper>();
             // m is the running parameter index written into delta. Cells holding 0 share no
-            // parameter, and equal nonzero values share one. strtmp is the column being filled,
+            // parameter, and equal nonzero values share one. column is the index being filled,
             // and it advances once per tc entry so that delta and tc stay aligned.
             ushort m = 0;
-            ushort strtmp = 0;
+            ushort column = 0;
 
             for (int ii = 0; ii < intervals.Count; ii++)
             {
@@ -1107,27 +1107,25 @@ namespace HivModellingTool.Models
                     // 1,1,1,1, while the by-CD4 case writes 1,2,3,4.
                     if (!intvl.DifferentByCD4)
                         m += 1;
-                    // The loop bound is the literal 4, not CD4_COUNT_CATEGORIES. It matches the
-                    // first dimension of delta only while that constant stays 4.
-                    for (int jj = 0; jj < 4; jj++)
-                        delta[jj, strtmp] = (!intvl.DifferentByCD4) ? m : ++m;
-                    tc.Add(new LhsVarWrapper(++strtmp, false, intvl.StartYear));
+                    for (int jj = 0; jj < CD4_COUNT_CATEGORIES; jj++)
+                        delta[jj, column] = (!intvl.DifferentByCD4) ? m : ++m;
+                    tc.Add(new LhsVarWrapper(++column, false, intvl.StartYear));
                     if (intvl.ChangingInInterval && !intvl.DifferentByCD4)
                         m += 1;
                     // The second column of a jump interval gets index 0 in every row unless the
                     // rate also changes within the interval. The same rule applies to the single
                     // column of a non-jump interval below.
-                    for (int jj = 0; jj < 4; jj++)
-                        delta[jj, strtmp] = (!intvl.ChangingInInterval) ? (ushort)0 : (!intvl.DifferentByCD4) ? m : ++m;
-                    tc.Add(new LhsVarWrapper(++strtmp, false, intvl.StartYear));
+                    for (int jj = 0; jj < CD4_COUNT_CATEGORIES; jj++)
+                        delta[jj, column] = (!intvl.ChangingInInterval) ? (ushort)0 : (!intvl.DifferentByCD4) ? m : ++m;
+                    tc.Add(new LhsVarWrapper(++column, false, intvl.StartYear));
                 }
                 else
                 {
                     if (intvl.ChangingInInterval && !intvl.DifferentByCD4)
                         m += 1;
-                    for (int jj = 0; jj < 4; jj++)
-                        delta[jj, strtmp] = (!intvl.ChangingInInterval) ? (ushort)0 : (!intvl.DifferentByCD4) ? m : ++m;
-                    tc.Add(new LhsVarWrapper(++strtmp, false, intvl.StartYear));
+                    for (int jj = 0; jj < CD4_COUNT_CATEGORIES; jj++)
+                        delta[jj, column] = (!intvl.ChangingInInterval) ? (ushort)0 : (!intvl.DifferentByCD4) ? m : ++m;
+                    tc.Add(new LhsVarWrapper(++column, false, intvl.StartYear));
                 }
             }
             // The delta and tc fields are replaced with new instances, not updated in place.
