@@ -85,11 +85,10 @@ namespace HivModellingTool.Models
             _runLog = string.Empty;
             _runCurrentIteration = 0;
             _runElapsedTime = TimeSpan.Zero;
-            // A minimum year of 0 means the parent's default is used. The default is cast to
-            // UInt16, so it must lie within 0 to 65535.
+            // A minimum year of 0 means the parent's default is used.
             if (finMinYear == 0)
             {
-                _runIncidenceModelFitMinYear = (UInt16)parent.GetDefaultFitMinYear();
+                _runIncidenceModelFitMinYear = parent.GetDefaultFitMinYear();
             }
             else
             {
@@ -144,7 +143,7 @@ namespace HivModellingTool.Models
             // File names are the risk group name plus a fixed suffix. For example, a group named
             // RG1 reads RG1_Result_main.csv. Renaming the group therefore changes which files are
             // found.
-            string resultMainFilename = Path.Combine(dataPath, Name + "_Result_main.csv"); ;
+            string resultMainFilename = Path.Combine(dataPath, Name + "_Result_main.csv");
             string paramBsFilename = Path.Combine(dataPath, Name + "_Param_BS.csv");
             string type1Filename = Path.Combine(dataPath, Name + "_Result_LM_1.csv");
             string type2Filename = Path.Combine(dataPath, Name + "_Result_LM_2.csv");
@@ -168,7 +167,7 @@ namespace HivModellingTool.Models
                 // The aggregate in the filter keeps only the rows of the highest run number. For
                 // example, with runs 0, 1 and 2 only the run 2 rows remain. The file must have a
                 // "run" column for the filter to evaluate.
-                dv.RowFilter = String.Format("run = MAX([run])");
+                dv.RowFilter = "run = MAX([run])";
                 ConfIntervalsTable = dv.ToTable();
                 // put it into the proper order by setting the year as the primary key
                 if (ConfIntervalsTable.Columns.Contains("year"))
@@ -262,8 +261,8 @@ namespace HivModellingTool.Models
 
                 // Totals are computed before the "Total" row is added, so that row is not counted
                 // in its own sum. A sum over no rows is DBNull and gives 0.
-                double totalDeviance = Convert.ToDouble(goodnessOfFit.Compute("SUM(Deviance)", string.Empty) as double? ?? 0);
-                double totalObservations = Convert.ToDouble(goodnessOfFit.Compute("SUM(Observations)", string.Empty) as double? ?? 0);
+                double totalDeviance = goodnessOfFit.Compute("SUM(Deviance)", string.Empty) as double? ?? 0;
+                double totalObservations = goodnessOfFit.Compute("SUM(Observations)", string.Empty) as double? ?? 0;
                 goodnessOfFit.Rows.Add(
                     "Total",
                     totalDeviance,

@@ -160,7 +160,7 @@ namespace HivModellingTool.Utils
                     // user does NOT want results from undiagnosed population (propUndiagn), so skip printing this plot
                     checkIfHasResult = false;
                 }
-                if (checkIfHasResult == false)
+                if (!checkIfHasResult)
                 {
                     continue;
                 }
